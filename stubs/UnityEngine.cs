@@ -185,7 +185,6 @@ namespace UnityEngine {
 				foreach (Transform t in g.GetComponentsInChildren<Transform> ()) scene.Remove (t.gameObject);
 			destroyed.Clear ();
 		}
-
 	}
 }
 
