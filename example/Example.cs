@@ -9,7 +9,7 @@ public static class Example {
 	public const float frameTime = 0.1f;
 
 	public static TutorialStarter buildScene(){
-		int rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").Split ('\n').Length;
+		int rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").TrimEnd ().Split ('\n').Length;
 		GameObject sounds = new GameObject ("SoundController") { tag = "SoundController" };
 		sounds.AddComponent<AudioSource> ();
 		ControlSounds audioPlayer = sounds.AddComponent<ControlSounds> ();

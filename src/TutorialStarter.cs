@@ -56,7 +56,7 @@ public class TutorialStarter : MonoBehaviour {
 		string filePath = "TestData/MRT_words.txt";
 		System.IO.StreamReader file = new System.IO.StreamReader (filePath, System.Text.Encoding.Default);
 		string contentsString = file.ReadToEnd ();
-		string[] rows = contentsString.Split ('\n');
+		string[] rows = contentsString.TrimEnd ().Split ('\n');
 		tutorialSamples = new int [2];
 		tutorialSamples [0] = rows.Length-1;
 		tutorialSamples [1] = rows.Length;

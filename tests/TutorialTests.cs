@@ -8,7 +8,7 @@ using Xunit;
 public class TutorialTests {
 
 	TutorialStarter starter;
-	string[] rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").Split ('\n');
+	string[] rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").TrimEnd ().Split ('\n');
 
 	public TutorialTests(){
 		SceneManager.LoadScene ("Tutorial"); // each test starts from an empty scene
