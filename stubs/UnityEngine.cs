@@ -20,8 +20,7 @@ namespace UnityEngine {
 	}
 
 	public struct Quaternion {
-		public Vector3 forward;
-		public void SetLookRotation (Vector3 view) { forward = view; }
+		public void SetLookRotation (Vector3 view) { }
 	}
 
 	public record struct Color (float r, float g, float b, float a = 1f);
