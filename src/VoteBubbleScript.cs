@@ -75,7 +75,7 @@ public class VoteBubbleScript : MonoBehaviour {
 	
 	void Update () {
 		if(!randomized){
-			StartCoroutine(randomWobbleInterval ());
+			if(!randOn) StartCoroutine(randomWobbleInterval ());
 			randOn = true;
 			startTime = Time.time;
 		}

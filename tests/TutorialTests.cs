@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)] // the engine stand-in is static
@@ -121,9 +122,10 @@ public class TutorialTests {
 	public void voteBubbleRisesThenMovesBetweenHighAndLow(){
 		startRound (0);
 		Transform t = choices () [0].transform;
-		float y = t.position.y;
+		float y = t.position.y, spawned = Time.time;
 		Example.runUntil (() => t.position.y > y); // after the random start delay
 		float start = Time.time - Example.frameTime;
+		Assert.Equal (spawned + (float)typeof (VoteBubbleScript).GetRuntimeFields ().First (f => f.Name == "randDelay").GetValue (choices () [0]), start, 0.15f);
 		// rises 5 units at speed 1 to highPoint 2, then 1 unit at wobbleSpeed 0.5 to lowPoint 1 and back
 		foreach ((float to, float seconds) in new[] { (2f, 5f), (1f, 2f), (2f, 2f) }) {
 			Example.runUntil (() => System.MathF.Abs (t.position.y - to) < 0.01f);
