@@ -157,8 +157,7 @@ public class TutorialStarter : MonoBehaviour {
 			Quaternion rot = new Quaternion ();
 			rot.SetLookRotation (pos - new Vector3(rotationTarget.transform.position.x, -5f, rotationTarget.transform.position.z));
 
-			VoteBubbleScript g = Instantiate (originalChoice, pos, rot) as VoteBubbleScript;
-			VoteBubbleScript vb = g.GetComponent<VoteBubbleScript> ();
+			VoteBubbleScript vb = Instantiate (originalChoice, pos, rot);
 			string word = tutorialWords [sample] [b];
 			vb.setText (word);
 		}
