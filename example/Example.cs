@@ -8,14 +8,15 @@ public static class Example {
 
 	public const float frameTime = 0.1f;
 
+	public static readonly string[] rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").TrimEnd ().Split ('\n');
+
 	public static TutorialStarter buildScene(){
-		int rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").TrimEnd ().Split ('\n').Length;
 		GameObject sounds = new GameObject ("SoundController") { tag = "SoundController" };
 		sounds.AddComponent<AudioSource> ();
 		ControlSounds audioPlayer = sounds.AddComponent<ControlSounds> ();
 		audioPlayer.beep = new AudioClip ("beep");
 		audioPlayer.bubblePop = new AudioClip ("bubble pop");
-		audioPlayer.samples = Enumerable.Range (1, rows).Select (n => new AudioClip ("sample " + n)).ToArray ();
+		audioPlayer.samples = Enumerable.Range (1, rows.Length).Select (n => new AudioClip ("sample " + n)).ToArray ();
 
 		GameObject player = new GameObject ("Player");
 		player.AddComponent<AudioSource> ();

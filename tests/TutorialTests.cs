@@ -9,7 +9,6 @@ using Xunit;
 public class TutorialTests {
 
 	TutorialStarter starter;
-	string[] rows = System.IO.File.ReadAllText ("TestData/MRT_words.txt").TrimEnd ().Split ('\n');
 
 	public TutorialTests(){
 		SceneManager.LoadScene ("Tutorial"); // each test starts from an empty scene
@@ -43,8 +42,8 @@ public class TutorialTests {
 	[Fact]
 	public void firstRoundTakesTheSecondLastRow(){
 		startRound (0);
-		Assert.Equal ("sample " + (rows.Length - 1), sound ());
-		Assert.Equal (rows [rows.Length - 2].Split (' '), words ());
+		Assert.Equal ("sample " + (Example.rows.Length - 1), sound ());
+		Assert.Equal (Example.rows [Example.rows.Length - 2].Split (' '), words ());
 	}
 
 	[Fact]
@@ -93,8 +92,8 @@ public class TutorialTests {
 	[Fact]
 	public void votingDoneStartsSecondRoundThenEndsTutorial(){
 		startRound (1);
-		Assert.Equal ("sample " + rows.Length, sound ());
-		Assert.Equal (rows [rows.Length - 1].Split (' '), words ());
+		Assert.Equal ("sample " + Example.rows.Length, sound ());
+		Assert.Equal (Example.rows [Example.rows.Length - 1].Split (' '), words ());
 		vote ();
 		Assert.Equal ("tutorial end", starter.tp.GetComponent<AudioSource> ().clip.name);
 		Assert.Equal (new[] { "Let's start!", "Shoot this panel\nto start the test." }, board ());
